@@ -1,0 +1,7 @@
+namespace Gestion4.Afip.wsfe.SQLite
+{
+    public interface ICrearTablaRegistroFEService
+    {
+        bool Crear(ICrearTablaRegistroFEStrategy estrategia);
+        }
+}

@@ -1,0 +1,7 @@
+namespace Gestion4.Afip.wsfe.SQLite
+{
+    public interface IInsertarFEService
+    {
+        bool Insertar(IInsertarFEStrategy estrategia);
+    }
+}

@@ -1,0 +1,74 @@
+using ServiceReference2;
+using System.Data;
+using System.Data.SQLite;
+
+namespace Gestion4.Afip.wsfe.SQLite
+{
+    public class LeerFERangoNumeroTicket : ILeerFERangoNumeroTicket
+    {
+        public List<FECAEResponse> Leer(SQLiteConnection connection, SQLiteTransaction transaction, long numeroTicketInicio, long numeroTicketFin)
+        {
+            connection = connection ?? throw new ArgumentNullException(nameof(connection));
+            transaction = transaction ?? throw new ArgumentNullException(nameof(transaction));
+
+            numeroTicketInicio = (numeroTicketInicio <= numeroTicketFin) ? numeroTicketInicio : throw new ArgumentOutOfRangeException("La fecha de inicio no puede ser mayor que la fecha de fin");
+
+            if (connection.State != ConnectionState.Open)
+            {
+                throw new InvalidOperationException("La conexión no está abierta.");
+            }
+
+            try
+            {
+                List<FECAEResponse> listaFacturasElectronicas = new List<FECAEResponse>();
+
+                using (SQLiteCommand command = connection.CreateCommand())
+                {
+                    command.Transaction = transaction;
+
+                    command.CommandText = @"SELECT * FROM FacturasElectronicas
+                                            WHERE ComprobanteDesde BETWEEN @TicketInicio AND @TicketFin";
+
+                    command.Parameters.AddWithValue("@TicketInicio", numeroTicketInicio);
+                    command.Parameters.AddWithValue("@TicketFin", numeroTicketFin);
+
+                    using (SQLiteDataReader reader = command.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            FECAEResponse respuestaFacturaElectronica = new FECAEResponse();
+                            respuestaFacturaElectronica.FeCabResp = new FECAECabResponse();
+                            respuestaFacturaElectronica.FeDetResp = new FECAEDetResponse[1];
+                            respuestaFacturaElectronica.FeDetResp[0] = new FECAEDetResponse();
+
+                            respuestaFacturaElectronica.FeCabResp.PtoVta = Convert.ToInt32(reader["PuntoDeVenta"]);
+                            respuestaFacturaElectronica.FeCabResp.FchProceso = Convert.ToDateTime(reader["FechaProceso"]).ToString("yyyyMMddHHmmss");
+                            respuestaFacturaElectronica.FeCabResp.Resultado = Convert.ToString(reader["ResultadoCabeza"]);
+                            respuestaFacturaElectronica.FeCabResp.CantReg = Convert.ToInt32(reader["CantidadDeRegistros"]);
+                            respuestaFacturaElectronica.FeCabResp.CbteTipo = Convert.ToInt32(reader["TipoComprobante"]);
+                            respuestaFacturaElectronica.FeCabResp.Cuit = Convert.ToInt64(reader["CuitEmisor"]);
+                            respuestaFacturaElectronica.FeCabResp.Reproceso = Convert.ToString(reader["Reproceso"]);
+
+                            respuestaFacturaElectronica.FeDetResp[0].DocTipo = Convert.ToInt32(reader["TipoDocumentoCliente"]);
+                            respuestaFacturaElectronica.FeDetResp[0].DocNro = Convert.ToInt32(reader["NumeroDocumentoCliente"]);
+                            respuestaFacturaElectronica.FeDetResp[0].Resultado = Convert.ToString(reader["ResultadoDetalle"]);
+                            respuestaFacturaElectronica.FeDetResp[0].CAE = Convert.ToString(reader["CAE"]);
+                            respuestaFacturaElectronica.FeDetResp[0].CAEFchVto = Convert.ToDateTime(reader["FechaVencimientoCAE"]).ToString("yyyyMMdd");
+                            respuestaFacturaElectronica.FeDetResp[0].CbteDesde = Convert.ToInt32(reader["ComprobanteDesde"]);
+                            respuestaFacturaElectronica.FeDetResp[0].CbteHasta = Convert.ToInt32(reader["ComprobanteHasta"]);
+                            respuestaFacturaElectronica.FeDetResp[0].CbteFch = Convert.ToDateTime(reader["FechaComprobante"]).ToString("yyyyMMdd");
+
+                            listaFacturasElectronicas.Add(respuestaFacturaElectronica);
+                        }
+                    }
+                }
+
+                return listaFacturasElectronicas;
+            }
+            catch (Exception ex)
+            {
+                throw new ApplicationException("Error al LeerFERangoNumeroTicket ", ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Gestion4.Herramientas
+{
+    public enum BusquedaExacta
+    {
+        CualquierCase,
+        CaseExacto
+    }
+}

@@ -1,0 +1,6 @@
+namespace Gestion4.RegistrosVentas
+{
+    public class RegistrosDeVentas
+    {
+    }
+}

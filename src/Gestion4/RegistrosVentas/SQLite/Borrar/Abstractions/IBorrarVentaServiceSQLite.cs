@@ -1,0 +1,7 @@
+namespace Gestion4.RegistrosVentas
+{
+    public interface IBorrarVentaServiceSQLite
+    {
+        bool Borrar();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Gestion4.RegistrosVentas
+{
+    public interface ICrearTablasVentasSQLite
+    {
+        void CrearTablas();
+    }
+}

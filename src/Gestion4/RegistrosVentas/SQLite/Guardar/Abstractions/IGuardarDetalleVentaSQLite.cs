@@ -1,0 +1,7 @@
+namespace Gestion4.RegistrosVentas
+{
+    public interface IGuardarDetalleVentaSQLite
+    {
+        void Guardar(Carro carro, int numeroTicket);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Gestion4.RegistrosVentas
+{
+    public interface IGuardarInformacionVentaSQLite
+    {
+        int Guardar(Carro carro);
+    }
+
+
+}

@@ -1,0 +1,7 @@
+namespace Gestion4.Productos
+{
+    public interface IElementoDB
+    {
+        int Id { get; set; }
+    }
+}
