@@ -3,7 +3,7 @@ using Gestion4.RegistrosVentas;
 using System;
 using System.Collections.Generic;
 
-namespace Gestion4.RegistrosVentas2
+namespace Gestion4.RegistrosVentas2.SQLite
 {
     public class Venta
     {

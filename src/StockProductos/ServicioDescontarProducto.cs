@@ -1,4 +1,5 @@
 using Gestion4.Caja;
+using Gestion4.Herramientas;
 using Gestion4.RegistrosVentas;
 using System.Data.SQLite;
 

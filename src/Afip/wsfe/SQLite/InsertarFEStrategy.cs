@@ -105,6 +105,7 @@ namespace Gestion4.Afip.wsfe.SQLite
                 long ultimoFacturado = ultimoDato + 1;
                 DateTime fechaHoraProceso = DateTime.Now;
                 string nombre = $"fe_cruda_n{ultimoFacturado}_{fechaHoraProceso.ToString("yyyyMMddHHmmssfff")}";
+                int idFilaProvisoria = 0;
                 #endregion
 
                 #region fila provisoria
@@ -114,6 +115,7 @@ namespace Gestion4.Afip.wsfe.SQLite
                     _datosFactura.FeDetResp[0].CbteDesde = ultimoFacturado;
                     _datosFactura.FeDetResp[0].CbteHasta = ultimoFacturado;
                     _insertarFEProvisorio.Insertar(connection, transaction, _datosFactura, nombre);
+                    idFilaProvisoria = (int)connection.LastInsertRowId;
                 }
                 catch (Exception ex)
                 {
@@ -125,11 +127,11 @@ namespace Gestion4.Afip.wsfe.SQLite
                 try
                 {
                     SolicitarTAService solicitarTAService = new SolicitarTAService();
-                    Credenciales credenciales = solicitarTAService.ObtenerCredencialesArchivo("Credenciales/TA.xaml");
+                    Credenciales credenciales = solicitarTAService.ObtenerCredencialesArchivo("Credenciales/TA.xml");
                     if (!credenciales.EstaVigente)
                     {
                         solicitarTAService.SolicitaTA();
-                        credenciales = solicitarTAService.ObtenerCredencialesArchivo("Credenciales/TA.xaml");
+                        credenciales = solicitarTAService.ObtenerCredencialesArchivo("Credenciales/TA.xml");
                     }
                     if (!credenciales.EstaVigente)
                     {
@@ -143,7 +145,30 @@ namespace Gestion4.Afip.wsfe.SQLite
                     fECAECabRequest.CantReg = 1;
                     fECAECabRequest.CbteTipo = 1;
 
+                    FECAEDetRequest fECAEDetRequest = new FECAEDetRequest();
+                    fECAEDetRequest.Concepto = 1;
+                    fECAEDetRequest.DocTipo = _datosFactura.FeDetResp[0].DocTipo;
+                    fECAEDetRequest.DocNro = _datosFactura.FeDetResp[0].DocNro;
+                    fECAEDetRequest.CbteDesde = ultimoFacturado;
+                    fECAEDetRequest.CbteHasta = ultimoFacturado;
+                    fECAEDetRequest.CbteFch = fechaHoraProceso.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+                    fECAEDetRequest.ImpTotal = _totalFactura;
+                    fECAEDetRequest.ImpNeto = _totalFactura;
+                    fECAEDetRequest.MonId = "PES";
+                    fECAEDetRequest.MonCotiz = 1;
+
+                    FECAERequest fECAERequest = new FECAERequest();
+                    fECAERequest.FeCabReq = fECAECabRequest;
+                    fECAERequest.FeDetReq = new FECAEDetRequest[] { fECAEDetRequest };
+
                     WsfeService wsfeService = new WsfeService();
+                    FECAEResponse respuesta = wsfeService.SolicitarCAE(credenciales.FEAuth, fECAERequest);
+                    if (respuesta.FeCabResp.Resultado != "A")
+                    {
+                        throw new Exception($"AFIP no aprobo la factura electronica: resultado {respuesta.FeCabResp.Resultado}");
+                    }
+
+                    _completarDatosFE.Actualizar(connection, transaction, respuesta, nombre, idFilaProvisoria);
                 }
                 catch (Exception ex)
                 {

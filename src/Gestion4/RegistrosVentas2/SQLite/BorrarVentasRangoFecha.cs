@@ -62,7 +62,7 @@ namespace Gestion4.RegistrosVentas2.SQLite
                 {
                     command.Transaction = transaction;
                     command.CommandText =
-                        @"DELETE FROM InformacionVentas WHERE NumeroTicket = @NumeroTicket";
+                        @"DELETE FROM InformacionVentas WHERE Id = @NumeroTicket";
 
                     command.Parameters.AddWithValue("@NumeroTicket", numeroTicket);
 

@@ -27,7 +27,7 @@ namespace Gestion4.Productos
                 Id = Convert.ToInt32(reader["Id"]),
                 Nombre = reader["Nombre"] != null ? reader["Nombre"].ToString() : string.Empty,
                 Precio = Convert.ToDouble(reader["Precio"]),
-                Stock = Convert.ToInt32(reader["Stock"]),
+                Stock = Convert.ToDouble(reader["Stock"]),
                 Codigo = Convert.ToInt64(reader["Codigo"]),
                 FechaCreacion = Convert.ToDateTime(reader["FechaCreacion"]),
                 FechaModificacion = Convert.ToDateTime(reader["FechaModificacion"])

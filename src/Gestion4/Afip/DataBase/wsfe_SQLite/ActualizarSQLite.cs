@@ -1,5 +1,4 @@
 using Gestion4.Afip.wsfe.SQLite.Models;
-using Gestion4.Herramientas.Codigo;
 using ServiceReference2;
 using System;
 using System.Data.SQLite;
@@ -175,7 +174,7 @@ namespace Gestion4.Afip.wsfe.SQLite
                     command.Parameters.Add(new SQLiteParameter("@FechaComprobante", System.Data.DbType.DateTime));
                     command.Parameters.Add(new SQLiteParameter("@Concepto", System.Data.DbType.Int32));
 
-                    command.Parameters.Add(new SQLiteParameter("@ArchivoDetalleCrudoCAE", System.Data.DbType.String));
+                    command.Parameters.Add(new SQLiteParameter("@ArchivoDetalleCrudo", System.Data.DbType.String));
 
                     command.Parameters.Add(new SQLiteParameter("@ImpTotal", System.Data.DbType.Double));
                     command.Parameters.Add(new SQLiteParameter("@ImpTotConc", System.Data.DbType.Double));
@@ -199,6 +198,7 @@ namespace Gestion4.Afip.wsfe.SQLite
                     command.Parameters.Add(new SQLiteParameter("@FEClienteDomicilio", System.Data.DbType.String));
 
                     command.Parameters.Add(new SQLiteParameter("@FEVentaReferenciaTicket", System.Data.DbType.Int64));
+                    command.Parameters.Add(new SQLiteParameter("@Id", System.Data.DbType.Int32));
 
                     command.Parameters["@PuntoDeVenta"].Value = factura.RespuestaCAE.FeCabResp.PtoVta;
                     command.Parameters["@FechaProceso"].Value = DateTime.ParseExact(factura.RespuestaCAE.FeCabResp.FchProceso, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
@@ -216,6 +216,32 @@ namespace Gestion4.Afip.wsfe.SQLite
                     command.Parameters["@ComprobanteHasta"].Value = factura.RespuestaCAE.FeDetResp[0].CbteHasta;
                     command.Parameters["@FechaComprobante"].Value = DateTime.ParseExact(factura.RespuestaCAE.FeDetResp[0].CbteFch, "yyyyMMdd", CultureInfo.InvariantCulture);
                     command.Parameters["@Concepto"].Value = factura.RespuestaCAE.FeDetResp[0].Concepto;
+
+                    command.Parameters["@ArchivoDetalleCrudo"].Value = factura.ArchivoDetalleCrudo;
+
+                    command.Parameters["@ImpTotal"].Value = factura.SolicitudCAE.FeDetReq[0].ImpTotal;
+                    command.Parameters["@ImpTotConc"].Value = factura.SolicitudCAE.FeDetReq[0].ImpTotConc;
+                    command.Parameters["@ImpNeto"].Value = factura.SolicitudCAE.FeDetReq[0].ImpNeto;
+                    command.Parameters["@ImpIVA"].Value = factura.SolicitudCAE.FeDetReq[0].ImpIVA;
+                    command.Parameters["@ImpTrib"].Value = factura.SolicitudCAE.FeDetReq[0].ImpTrib;
+                    command.Parameters["@MonId"].Value = factura.SolicitudCAE.FeDetReq[0].MonId;
+                    command.Parameters["@MonCotiz"].Value = factura.SolicitudCAE.FeDetReq[0].MonCotiz;
+
+                    command.Parameters["@FEEmisorCondicion"].Value = factura.Emisor.Condicion;
+                    command.Parameters["@FEEmisorNombre"].Value = factura.Emisor.Nombre;
+                    command.Parameters["@FEEmisorDireccion"].Value = factura.Emisor.Direccion;
+                    command.Parameters["@FEEMisorLocalidad"].Value = factura.Emisor.Localidad;
+                    command.Parameters["@FEEMisorTelefono"].Value = factura.Emisor.Telefono;
+                    command.Parameters["@FEEmisorIIBB"].Value = factura.Emisor.IIBB;
+                    command.Parameters["@FEEmisorInicioActividades"].Value = factura.Emisor.FechaInicioActividades;
+
+                    command.Parameters["@FEClienteCondicion"].Value = factura.Cliente.Condicion;
+                    command.Parameters["@FEClienteNombre"].Value = factura.Cliente.Nombre;
+                    command.Parameters["@FEClienteNumeroTelefono"].Value = factura.Cliente.NumeroTelefono;
+                    command.Parameters["@FEClienteDomicilio"].Value = factura.Cliente.Domicilio;
+
+                    command.Parameters["@FEVentaReferenciaTicket"].Value = factura.VentaRefenciaTicket;
+                    command.Parameters["@Id"].Value = factura.Id;
 
                     command.ExecuteNonQuery();
                 }

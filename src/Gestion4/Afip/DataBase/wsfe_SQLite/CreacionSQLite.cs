@@ -1,4 +1,3 @@
-using Gestion4.Herramientas.Codigo;
 using System;
 using System.Data.SQLite;
 

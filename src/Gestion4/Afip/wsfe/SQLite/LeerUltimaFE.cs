@@ -25,7 +25,7 @@ namespace Gestion4.Afip.wsfe.SQLite
                     command.Transaction = transaction;
 
                     command.CommandText = @"SELECT *
-                                            FROM InformacionVentas
+                                            FROM FacturasElectronicas
                                             ORDER BY Id DESC
                                             LIMIT 1;";
 
@@ -47,7 +47,7 @@ namespace Gestion4.Afip.wsfe.SQLite
                             respuestaFacturaElectronica.FeCabResp.Reproceso = Convert.ToString(reader["Reproceso"]);
 
                             respuestaFacturaElectronica.FeDetResp[0].DocTipo = Convert.ToInt32(reader["TipoDocumentoCliente"]);
-                            respuestaFacturaElectronica.FeDetResp[0].DocNro = Convert.ToInt32(reader["NumeroDocumentoCliente"]);
+                            respuestaFacturaElectronica.FeDetResp[0].DocNro = Convert.ToInt64(reader["NumeroDocumentoCliente"]);
                             respuestaFacturaElectronica.FeDetResp[0].Resultado = Convert.ToString(reader["ResultadoDetalle"]);
                             respuestaFacturaElectronica.FeDetResp[0].CAE = Convert.ToString(reader["CAE"]);
                             respuestaFacturaElectronica.FeDetResp[0].CAEFchVto = Convert.ToDateTime(reader["FechaVencimientoCAE"]).ToString("yyyyMMdd");

@@ -1,7 +1,0 @@
-namespace Gestion4.RegistrosVentas
-{
-    public interface IBorrarVentaServiceSQLite
-    {
-        bool Borrar();
-    }
-}
