@@ -14,7 +14,6 @@ namespace Gestion4.Tests
     /// <summary>
     /// Cada test corre en una carpeta temporal nueva, que es su carpeta de trabajo.
     /// </summary>
-    [Collection("Carpeta de trabajo")]
     public abstract class CarpetaTemporal : IDisposable
     {
         private readonly string carpetaAnterior = Directory.GetCurrentDirectory();

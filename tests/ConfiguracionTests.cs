@@ -2,6 +2,7 @@ using Gestion4.ConfiguracionDB;
 
 namespace Gestion4.Tests
 {
+    [Collection("Carpeta de trabajo")]
     public class ConfiguracionTests : CarpetaTemporal
     {
         [Fact]

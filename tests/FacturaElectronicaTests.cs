@@ -12,6 +12,7 @@ namespace Gestion4.Tests
     /// <summary>
     /// WSAA (ticket de acceso) y WSFE (CAE) contra los reemplazos de stubs/, con un certificado propio del test.
     /// </summary>
+    [Collection("Carpeta de trabajo")]
     public class FacturaElectronicaTests : CarpetaTemporal
     {
         private const long cuitCliente = 20123456789;

@@ -5,6 +5,7 @@ namespace Gestion4.Tests
     /// <summary>
     /// ProductosDB tal como lo usan ControlProductos, VentanaCrearProducto y VentanaEditarProducto.
     /// </summary>
+    [Collection("Carpeta de trabajo")]
     public class ProductosTests : CarpetaTemporal
     {
         private readonly ProductosDB baseDatos;

@@ -10,6 +10,7 @@ namespace Gestion4.Tests
     /// <summary>
     /// Los pasos de ControlTotal: guardar la venta, modificarla en un segundo total y mover el stock.
     /// </summary>
+    [Collection("Carpeta de trabajo")]
     public class VentasTests : CarpetaTemporal
     {
         private readonly ProductosDB productos;
