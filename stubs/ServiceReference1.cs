@@ -1,7 +1,7 @@
 // Reemplazo (stand-in) de la referencia de servicio ServiceReference1: el WSAA de AFIP (login con CMS),
 // que no se puede alcanzar desde aca. Solo tiene los miembros que llama Gestion4 (WsaaService.LlamarWSEE).
 // Verifica la firma CMS del TRA firmado y responde un ticket de acceso (loginTicketResponse) hecho para
-// ese pedido. No llama a ninguna direccion de AFIP.
+// ese pedido, con destino el sujeto del certificado firmante (SERIALNUMBER=CUIT ...). No llama a ninguna direccion de AFIP.
 #nullable disable
 using System.Security.Cryptography;
 using System.Security.Cryptography.Pkcs;
@@ -57,6 +57,7 @@ namespace ServiceReference1
             DateTime ahora = DateTime.Now;
             XElement ticket = new XElement("loginTicketResponse", new XAttribute("version", "1.0"),
                 new XElement("header",
+                    new XElement("destination", cms.SignerInfos[0].Certificate.Subject),
                     new XElement("uniqueId", uniqueId),
                     new XElement("generationTime", ahora.ToString("s")),
                     new XElement("expirationTime", ahora.AddHours(12).ToString("s"))),

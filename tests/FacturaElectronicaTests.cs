@@ -16,12 +16,13 @@ namespace Gestion4.Tests
     public class FacturaElectronicaTests : CarpetaTemporal
     {
         private const long cuitCliente = 20123456789;
+        private const long cuitEmisor = 30712345671;
 
         public FacturaElectronicaTests()
         {
             Directory.CreateDirectory("Credenciales");
             using RSA clave = RSA.Create(2048);
-            var pedido = new CertificateRequest("CN=Gestion4 Test, SERIALNUMBER=CUIT 20000000001", clave, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var pedido = new CertificateRequest($"CN=Gestion4 Test, SERIALNUMBER=CUIT {cuitEmisor}", clave, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             using X509Certificate2 certificado = pedido.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
             File.WriteAllText("Credenciales/Certificado.crt", certificado.ExportCertificatePem());
             File.WriteAllText("Credenciales/ClavePrivada.pem", clave.ExportPkcs8PrivateKeyPem());
@@ -74,14 +75,14 @@ namespace Gestion4.Tests
             Assert.Equal(new long[] { 1, 2 }, facturas.Select(factura => factura.FeDetResp[0].CbteDesde));
             Assert.All(facturas, factura =>
             {
-                Assert.Equal(("A", "A", 80, cuitCliente), (factura.FeCabResp.Resultado, factura.FeDetResp[0].Resultado, factura.FeDetResp[0].DocTipo, factura.FeDetResp[0].DocNro));
+                Assert.Equal(("A", "A", cuitEmisor, 80, cuitCliente), (factura.FeCabResp.Resultado, factura.FeDetResp[0].Resultado, factura.FeCabResp.Cuit, factura.FeDetResp[0].DocTipo, factura.FeDetResp[0].DocNro));
                 Assert.Matches("^[0-9]{14}$", factura.FeDetResp[0].CAE);
             });
             Assert.Equal(2, leer.Leer(new LeerFERangoFechaStrategy(new LeerFERangoFecha(), DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1))).Count);
         }
 
         [Fact]
-        public void UnaFacturaRechazadaLanzaYNoQuedaGuardada()
+        public void UnaFacturaRechazadaNoQuedaGuardadaYUnaAprobadaQueNoSePuedeGuardarQuedaEnSuArchivoCrudo()
         {
             File.WriteAllText("Credenciales/TA.xml",
                 $"<loginTicketResponse><header><expirationTime>{DateTime.Now.AddHours(1):s}</expirationTime></header><credentials><token></token><sign></sign></credentials></loginTicketResponse>");
@@ -97,6 +98,21 @@ namespace Gestion4.Tests
             }
 
             Assert.Empty(Filas("RegistroDeVentas.db", "SELECT Id FROM FacturasElectronicas"));
+            Assert.Empty(Directory.GetFiles(".", "fe_cruda_*"));
+
+            // AFIP la aprueba pero la fila no se puede completar: el CAE queda en el archivo crudo.
+            pedirTicketDeAcceso();
+            using (var command = new SQLiteCommand("CREATE TRIGGER sinCompletar BEFORE UPDATE ON FacturasElectronicas BEGIN SELECT RAISE(ABORT, 'disco lleno'); END", connection))
+            {
+                command.ExecuteNonQuery();
+            }
+            using (var transaction = connection.BeginTransaction())
+            {
+                Assert.ThrowsAny<Exception>(() => crearFactura(100).Insertar(connection, transaction));
+                transaction.Rollback();
+            }
+
+            Assert.Matches("<CAE>[0-9]{14}</CAE>", File.ReadAllText(Directory.GetFiles(".", "fe_cruda_n1_*").Single()));
         }
 
         [Fact]

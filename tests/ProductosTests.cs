@@ -25,6 +25,10 @@ namespace Gestion4.Tests
 
             baseDatos.GetAllProductos();
             Assert.Equal(new long[] { 7790001 }, baseDatos.ListaProductos.Select(producto => producto.Codigo));
+
+            // Un codigo de barras EAN-13 no entra en un int.
+            Assert.True(baseDatos.AddProducto(new Producto { Codigo = 7790001000015, Nombre = "Mate", Precio = 10, Stock = 1 }));
+            Assert.Equal(new long[] { 7790001000015 }, baseDatos.GetProductoByCodigo(new List<long> { 7790001000015 }).Select(producto => producto.Codigo));
         }
 
         [Fact]

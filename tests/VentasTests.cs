@@ -58,6 +58,13 @@ namespace Gestion4.Tests
         }
 
         [Fact]
+        public void ElPrimerNumeroDeTicketQuedaGuardado()
+        {
+            Assert.Equal(1, new RegistrosVentasDB("RegistroDeVentas.db").ObtenerNumeroTicket());
+            Assert.Equal(new object[] { 1L }, Filas("RegistroDeVentas.db", "SELECT NumeroTicket FROM UltimoTicket").Select(fila => fila[0]));
+        }
+
+        [Fact]
         public void ModificarUnTicketReemplazaSusLineasYTotalSinTocarLosOtros()
         {
             guardarVenta(carro((1001, 2), (1002, 1)));

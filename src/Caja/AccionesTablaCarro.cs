@@ -85,6 +85,7 @@ namespace Gestion4.Caja
             {
                 
                 Carteles.Excepcion("clase","prueba",e.Message);
+                return false;
             }
             
             

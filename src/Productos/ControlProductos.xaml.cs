@@ -196,6 +196,7 @@ namespace Gestion4
 					if (!database.DeleteProducto(codigos)) 
 					{
 						Herramientas.Carteles.Error("ERROR ELIMINANDO PRODUCTOS");
+						return;
 					} else
 					{
 						Herramientas.Carteles.Exito("EXITO ELIMINANDO PRODUCTOS!");

@@ -260,8 +260,8 @@ namespace Gestion4.Herramientas
                     }
                 }
 
-                foreach(int n in  lineNumber) {
-                    lines[n] = newContent[n];
+                for(int i = 0; i < lineNumber.Count; i++) {
+                    lines[lineNumber[i]] = newContent[i];
                 }
 
                 File.WriteAllLines(filePath, lines);

@@ -28,8 +28,8 @@ namespace Gestion4.RegistrosVentas
                 {
                     try
                     {
-                        var numeroTicket = _informacionVenta.Guardar(carro);
-                        _detalleVenta.Guardar(carro, numeroTicket);
+                        var numeroTicket = new GuardarInformacionVentaSQLite(connection, transaction).Guardar(carro);
+                        new GuardarDetalleVentaSQLite(connection, transaction).Guardar(carro, numeroTicket);
 
                         transaction.Commit();
                         return true;

@@ -87,6 +87,7 @@ namespace Gestion4.RegistrosVentas
                         Carteles.PararTodo("SE FUE TODO A LA MIERDA");
                         return -1;
                     }
+                    transaction.Commit();
                     return 1;
 
 
@@ -114,7 +115,8 @@ namespace Gestion4.RegistrosVentas
                 if (!existeRegistro(carro) && !insertarVenta(carro))
                     return false;
 
-                incrementarNumeroTicket();
+                if (!incrementarNumeroTicket())
+                    return false;
                 return true;
 
 

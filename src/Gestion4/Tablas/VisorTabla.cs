@@ -75,15 +75,15 @@ namespace Gestion4.Tablas
             
             if (recachear) { cache = Misc.subdividirLista(Elementos, CantidadElementosPorPagina); }
 
-            foreach (var elemento in ElementosPaginaActual)
+            // cambiar la fuente borra la seleccion (y el manejador desmarca la pagina): se guarda antes y se vuelve a agregar despues
+            List<T> seleccionadosPagina = ElementosPaginaActual.FindAll(elemento => elemento.seleccionado);
+            tabla.TablaElementos.ItemsSource = ElementosPaginaActual;
+
+            foreach (var elemento in seleccionadosPagina)
             {
-                if (elemento.seleccionado)
-                {
-                    tabla.TablaElementos.SelectedItems.Add(elemento);
-                }
+                tabla.TablaElementos.SelectedItems.Add(elemento);
             }
             
-            tabla.TablaElementos.ItemsSource = ElementosPaginaActual;
             tabla.TablaElementos.Items.Refresh();
 
             tabla.BotonRetroceder.IsEnabled = this.PuedeRetroceder;

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using System.Globalization;
+using System.IO;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using ServiceReference2;
@@ -138,8 +139,6 @@ namespace Gestion4.Afip.wsfe.SQLite
                         throw new Exception("no se pudo solicitar otro ta o no se pudo leer ta de Credenciales/TA.xml");
                     }
 
-                    credenciales.cuit = 20000000001L;
-
                     FECAECabRequest fECAECabRequest = new FECAECabRequest();
                     fECAECabRequest.PtoVta = 666;
                     fECAECabRequest.CantReg = 1;
@@ -166,6 +165,12 @@ namespace Gestion4.Afip.wsfe.SQLite
                     if (respuesta.FeCabResp.Resultado != "A")
                     {
                         throw new Exception($"AFIP no aprobo la factura electronica: resultado {respuesta.FeCabResp.Resultado}");
+                    }
+
+                    // la respuesta aprobada queda en el archivo crudo aunque no se pueda completar la fila
+                    using (StreamWriter archivoCrudo = new StreamWriter(nombre))
+                    {
+                        new XmlSerializer(typeof(FECAEResponse)).Serialize(archivoCrudo, respuesta);
                     }
 
                     _completarDatosFE.Actualizar(connection, transaction, respuesta, nombre, idFilaProvisoria);

@@ -3,6 +3,7 @@ using System.Security.Cryptography.Pkcs;
 using System.Windows;
 
 
+using System.Text.RegularExpressions;
 using System.Xml;
 using Gestion4.Herramientas;
 using Newtonsoft.Json;
@@ -48,6 +49,7 @@ namespace Gestion4.Afip.wsaa
 
             credenciales.sign = FEAuthRequestsign.InnerText ?? throw new ArgumentNullException();
             credenciales.token = FEAuthRequestToken.InnerText ?? throw new ArgumentNullException();
+            long.TryParse(Regex.Match(doc.SelectSingleNode("/loginTicketResponse/header/destination")?.InnerText ?? "", @"CUIT (\d+)").Groups[1].Value, out credenciales.cuit);
 
 
             DateTime expirationTimeString = DateTime.Parse(expirationTimeNode.InnerText);

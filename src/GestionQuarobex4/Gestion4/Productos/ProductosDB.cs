@@ -365,7 +365,7 @@ namespace Gestion4.Productos
             return null!;
         }
 
-        public List<Producto> GetProductoByCodigo(List<int> codigos)
+        public List<Producto> GetProductoByCodigo(List<long> codigos)
         {
             List<Producto> productos = new List<Producto>();
 
@@ -373,7 +373,7 @@ namespace Gestion4.Productos
             {
                 connection.Open();
 
-                foreach (int codigo in codigos)
+                foreach (long codigo in codigos)
                 {
                     long CODE;
 
@@ -425,9 +425,10 @@ namespace Gestion4.Productos
                     try
                     {
 
-                        using (var cmdCheck = new SQLiteCommand("SELECT * FROM Codigos WHERE Apunta = @Apunta", connection))
+                        using (var cmdCheck = new SQLiteCommand("SELECT * FROM Codigos WHERE Apunta = @Apunta OR Codigo = @Codigo", connection))
                         {
                             cmdCheck.Parameters.AddWithValue("@Apunta", producto.Codigo);
+                            cmdCheck.Parameters.AddWithValue("@Codigo", codigo);
 
                             using (var reader = cmdCheck.ExecuteReader())
                             {
