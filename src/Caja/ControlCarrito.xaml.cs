@@ -76,11 +76,11 @@ namespace Gestion4.Caja
         }
         
         private void configurarComandos() {
-            CommandAgregarDeLista = new RelayCommand2(AccionAgregarDeLista);
-            CommandAgregarManualmente = new RelayCommand2(AccionAgregarManualmente);
-            CommandVerTotal = new RelayCommand2(AccionVerTotal);
-            CommandAtajoEditarCantidad = new RelayCommand2(AtajoRapidoEditarCantidad);
-            CommandAtajoFocusEscanear = new RelayCommand2(AtajoRapidoFocusEscanear);
+            CommandAgregarDeLista = new RelayCommand(AccionAgregarDeLista);
+            CommandAgregarManualmente = new RelayCommand(AccionAgregarManualmente);
+            CommandVerTotal = new RelayCommand(AccionVerTotal);
+            CommandAtajoEditarCantidad = new RelayCommand(AtajoRapidoEditarCantidad);
+            CommandAtajoFocusEscanear = new RelayCommand(AtajoRapidoFocusEscanear);
         }
 
         private void AccionAgregarDeLista()

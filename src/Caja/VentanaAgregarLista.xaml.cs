@@ -52,7 +52,7 @@ namespace Gestion4.Caja
             accionesTabla = new AccionesTablaProducto<Producto>(visor);
             ComandoElegir = new RelayCommand<int>(accionElegirProducto);
 
-            CommandCerrarVentana = new RelayCommand2(accionCerrarVentana);
+            CommandCerrarVentana = new RelayCommand(accionCerrarVentana);
         }
 
 

@@ -28,7 +28,7 @@ namespace Gestion4.Caja
             InitializeComponent();
             DataContext = this;
 
-            CommandCerrarVentana = new RelayCommand2(accionCerrarVentana);
+            CommandCerrarVentana = new RelayCommand(accionCerrarVentana);
         }
 
 

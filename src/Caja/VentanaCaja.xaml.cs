@@ -39,9 +39,9 @@ namespace Gestion4.Caja
         // </summary>
         void configurarComandos()
         {
-            CommandCajaNueva = new Herramientas.RelayCommand2(AbrirCajaNueva);
-            CommandCerrarVentana = new Herramientas.RelayCommand2(CerrarVentana);
-            CommandAbrirCajaNuevaYCerrarActual = new Herramientas.RelayCommand2(AbirCajaNuevaYCerrar);
+            CommandCajaNueva = new Herramientas.RelayCommand(AbrirCajaNueva);
+            CommandCerrarVentana = new Herramientas.RelayCommand(CerrarVentana);
+            CommandAbrirCajaNuevaYCerrarActual = new Herramientas.RelayCommand(AbirCajaNuevaYCerrar);
 
         }
 

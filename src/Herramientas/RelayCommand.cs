@@ -2,12 +2,12 @@ using System.Windows.Input;
 
 namespace Gestion4.Herramientas
 {
-    public class RelayCommand2 : ICommand
+    public class RelayCommand : ICommand
     {
         private readonly Action _accion;
         private readonly Func<bool>? _puedeEjecutar;
 
-        public RelayCommand2(Action accion, Func<bool>? puedeEjecutar = null)
+        public RelayCommand(Action accion, Func<bool>? puedeEjecutar = null)
         {
             _accion = accion ?? throw new ArgumentNullException(nameof(accion));
             _puedeEjecutar = puedeEjecutar;

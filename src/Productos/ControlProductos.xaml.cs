@@ -65,8 +65,8 @@ namespace Gestion4
 			
 			ComandoEditar = new Gestion4.Herramientas.RelayCommand<int>(AccionEditarProducto);
 			ComandoEliminar = new Gestion4.Herramientas.RelayCommand<int>(AccionEliminarProducto);
-			CommandAtajoFocusEscanear = new Gestion4.Herramientas.RelayCommand2(AtajoRapidoFocusEscanear, null);
-			CommandAgregarManualmente = new Gestion4.Herramientas.RelayCommand2(AtajoAgregarManualmente, null);
+			CommandAtajoFocusEscanear = new Gestion4.Herramientas.RelayCommand(AtajoRapidoFocusEscanear, null);
+			CommandAgregarManualmente = new Gestion4.Herramientas.RelayCommand(AtajoAgregarManualmente, null);
 
 			Loaded += ControlProductos_Loaded;
 		}

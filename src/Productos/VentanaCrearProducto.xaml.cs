@@ -46,8 +46,8 @@ namespace Gestion4.Productos
             this.accionesTabla = new AccionesTabla<CodigoProducto>(this.visor);
             this.visor.Renderizar(lista);
             this.ComandoEliminarAlternativo = new RelayCommand<int>(new Action<int>(this.accionEliminarAlternativo));
-            this.CommandCerrarVentana = new RelayCommand2(new Action(this.CerrarVentana), null);
-            this.CommandGuardarRapido = new RelayCommand2(new Action(this.crearElementoAccion), null);
+            this.CommandCerrarVentana = new RelayCommand(new Action(this.CerrarVentana), null);
+            this.CommandGuardarRapido = new RelayCommand(new Action(this.crearElementoAccion), null);
         }
 
         private void CrearElemento(object sender, RoutedEventArgs e)

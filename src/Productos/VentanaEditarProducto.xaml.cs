@@ -56,8 +56,8 @@ namespace Gestion4.Productos
             this.EntradaNombre.Text = this.productoParaEditar.Nombre;
             this.EntradaPrecio.Text = this.productoParaEditar.Precio.ToString();
             this.EntradaStock.Text = this.productoParaEditar.Stock.ToString();
-            this.CommandCerrarVentana = new RelayCommand2(new Action(this.CerrarVentana), null);
-            this.CommandGuardarRapido = new RelayCommand2(new Action(this.crearElementoAccion), null);
+            this.CommandCerrarVentana = new RelayCommand(new Action(this.CerrarVentana), null);
+            this.CommandGuardarRapido = new RelayCommand(new Action(this.crearElementoAccion), null);
         }
 
         private List<CodigoProducto> leerCodigosQueApuntan()

@@ -41,8 +41,8 @@ namespace Gestion4.Productos
             this.baseDatos = new ProductosDB("BaseDatos.db");
             this.productosParaEditar = _productosParaEditar;
             this.Titulo.Text = string.Format("Editar {0} productos", this.productosParaEditar.Count);
-            this.CommandCerrarVentana = new RelayCommand2(new Action(this.CerrarVentana), null);
-            this.CommandGuardarRapido = new RelayCommand2(new Action(this.crearElementoAccion), null);
+            this.CommandCerrarVentana = new RelayCommand(new Action(this.CerrarVentana), null);
+            this.CommandGuardarRapido = new RelayCommand(new Action(this.crearElementoAccion), null);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -23,8 +23,8 @@ namespace Gestion4.Caja
             this.DataContext = this;
             this.Titulo.Text = productoCarro.Nombre ?? "";
             this.EntradaCantidad.Text = productoCarro.Cantidad.ToString();
-            CommandCerrarVentana = new Herramientas.RelayCommand2(() => executeCerrarVentana());
-            CommandGuardarRapido = new Herramientas.RelayCommand2(() => crearElementoAccion());
+            CommandCerrarVentana = new Herramientas.RelayCommand(() => executeCerrarVentana());
+            CommandGuardarRapido = new Herramientas.RelayCommand(() => crearElementoAccion());
         }
         #endregion
 

@@ -19,7 +19,7 @@ namespace Gestion4.Caja
             InitializeComponent();
             this.DataContext = this;
             this.Descripcion.Text = error;
-            CommandCerrarVentana = new RelayCommand2(()=> accionCerrarVentana());
+            CommandCerrarVentana = new RelayCommand(()=> accionCerrarVentana());
         }
 
         #endregion

@@ -4,7 +4,7 @@ using System.Data.SQLite;
 
 namespace Gestion4.RegistrosVentas2.SQLite
 {
-    public class LeerVentaNumeroTicket : ILeerVentaNumeroTIcket
+    public class LeerVentaNumeroTicket : ILeerVentaNumeroTicket
     {
         /// <summary>
         /// Lee la venta de InformacionVentas con Id = numeroTicket y sus productos de DetalleVentas.

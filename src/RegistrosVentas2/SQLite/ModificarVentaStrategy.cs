@@ -7,10 +7,10 @@ namespace Gestion4.RegistrosVentas2.SQLite
     {
         private readonly long _numeroTicket;
         private readonly Venta _nuevaVenta;
-        private readonly ILeerVentaNumeroTIcket _leerVentaNumeroTicket;
+        private readonly ILeerVentaNumeroTicket _leerVentaNumeroTicket;
         private readonly IBorrarDetalleVentaNumeroTicket _borrarDetalleVentaNumeroTicket;
         private readonly IGuardarDetalleVenta _guardarDetalleVenta;
-        public ModificarVentaStrategy( ILeerVentaNumeroTIcket leerVentaNumeroTicket,
+        public ModificarVentaStrategy( ILeerVentaNumeroTicket leerVentaNumeroTicket,
             IBorrarDetalleVentaNumeroTicket borrarDetalleVentaNumeroTicket,
             IGuardarDetalleVenta guardarDetalleVenta, long numeroTicket, Venta nuevaVenta )
         {
