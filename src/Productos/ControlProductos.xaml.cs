@@ -65,8 +65,8 @@ namespace Gestion4
 			
 			ComandoEditar = new Gestion4.Herramientas.RelayCommand<int>(AccionEditarProducto);
 			ComandoEliminar = new Gestion4.Herramientas.RelayCommand<int>(AccionEliminarProducto);
-			CommandAtajoFocusEscanear = new Gestion4.Herramientas.RelayCommand(AtajoRapidoFocusEscanear, null);
-			CommandAgregarManualmente = new Gestion4.Herramientas.RelayCommand(AtajoAgregarManualmente, null);
+			CommandAtajoFocusEscanear = new Gestion4.Herramientas.RelayCommand(AtajoRapidoFocusEscanear);
+			CommandAgregarManualmente = new Gestion4.Herramientas.RelayCommand(AtajoAgregarManualmente);
 
 			Loaded += ControlProductos_Loaded;
 		}

@@ -1,10 +1,8 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using Gestion4.Tablas;
 using Gestion4.Herramientas;
 using System.Windows.Controls;
@@ -45,15 +43,15 @@ namespace Gestion4.Productos
             this.visor = new VisorTabla<CodigoProducto>(1000, this.tabla);
             this.accionesTabla = new AccionesTabla<CodigoProducto>(this.visor);
             this.visor.Renderizar(lista);
-            this.ComandoEliminarAlternativo = new RelayCommand<int>(new Action<int>(this.accionEliminarAlternativo));
-            this.CommandCerrarVentana = new RelayCommand(new Action(this.CerrarVentana), null);
-            this.CommandGuardarRapido = new RelayCommand(new Action(this.crearElementoAccion), null);
+            this.ComandoEliminarAlternativo = new RelayCommand<int>(this.accionEliminarAlternativo);
+            this.CommandCerrarVentana = new RelayCommand(this.CerrarVentana);
+            this.CommandGuardarRapido = new RelayCommand(this.crearElementoAccion);
         }
 
         private void CrearElemento(object sender, RoutedEventArgs e)
         {
-            long num;
-            if (!long.TryParse(this.EntradaCodigo.Text, out num))
+            long codigo;
+            if (!long.TryParse(this.EntradaCodigo.Text, out codigo))
             {
                 Carteles.Error("CODIGO INGRESADO INCORRECTO!");
                 e.Handled = true;
@@ -65,56 +63,56 @@ namespace Gestion4.Productos
                 e.Handled = true;
                 return;
             }
-            double num2;
-            if (!double.TryParse(this.EntradaPrecio.Text, out num2))
+            double precio;
+            if (!double.TryParse(this.EntradaPrecio.Text, out precio))
             {
                 Carteles.Error("PRECIO INGRESADO INCORRECTO!");
                 e.Handled = true;
                 return;
             }
-            double num3;
-            if (!double.TryParse(this.EntradaStock.Text, out num3))
+            double stock;
+            if (!double.TryParse(this.EntradaStock.Text, out stock))
             {
                 Carteles.Error("STOCK INGRESADO INCORRECTO!");
                 e.Handled = true;
                 return;
             }
-            Producto productoByCodigo = this.baseDatos.GetProductoByCodigo(num);
+            Producto productoByCodigo = this.baseDatos.GetProductoByCodigo(codigo);
             if (productoByCodigo != null)
             {
-                Carteles.Error("ERROR REGISTRANDO PRODUCTO: CODIGO YA REGISTRADO PARA " + productoByCodigo.Nombre, null);
+                Carteles.Error("ERROR REGISTRANDO PRODUCTO: CODIGO YA REGISTRADO PARA " + productoByCodigo.Nombre);
                 e.Handled = true;
                 return;
             }
             foreach (CodigoProducto codigoProducto in this.visor.Elementos)
             {
-                if (codigoProducto.Codigo == num)
+                if (codigoProducto.Codigo == codigo)
                 {
-                    Carteles.Error("ERROR APUNTANDO CODIGO: NO SE PUEDE APUNTAR MISMO CODIGO!", null);
+                    Carteles.Error("ERROR APUNTANDO CODIGO: NO SE PUEDE APUNTAR MISMO CODIGO!");
                     e.Handled = true;
                     return;
                 }
             }
             this.ProductoCreado = new Producto
             {
-                Codigo = num,
+                Codigo = codigo,
                 FechaCreacion = DateTime.Now,
                 FechaModificacion = DateTime.Now,
                 Nombre = this.EntradaNombre.Text,
-                Precio = num2,
-                Stock = num3
+                Precio = precio,
+                Stock = stock
             };
             if (!this.baseDatos.AddProducto(this.ProductoCreado))
             {
-                Carteles.Error("ERROR REGISTRANDO PRODUCTO: NO SE PUDO REGISTRAR", null);
+                Carteles.Error("ERROR REGISTRANDO PRODUCTO: NO SE PUDO REGISTRAR");
                 e.Handled = true;
                 return;
             }
-            foreach (CodigoProducto codigoProducto2 in this.visor.Elementos)
+            foreach (CodigoProducto codigoAlternativo in this.visor.Elementos)
             {
-                if (!this.baseDatos.ApuntarCodigoProducto(codigoProducto2.Codigo, this.ProductoCreado))
+                if (!this.baseDatos.ApuntarCodigoProducto(codigoAlternativo.Codigo, this.ProductoCreado))
                 {
-                    Carteles.Error(string.Format("ERROR APUNTANDO EL CODIGO {0}", codigoProducto2.Codigo), null);
+                    Carteles.Error(string.Format("ERROR APUNTANDO EL CODIGO {0}", codigoAlternativo.Codigo));
                     e.Handled = true;
                     this.baseDatos.DeleteProducto(this.ProductoCreado.Codigo);
                     return;
@@ -122,7 +120,7 @@ namespace Gestion4.Productos
             }
             Carteles.Exito("PRODUCTO CREADO CORRECTAMENTE!");
             this.Exito = true;
-            base.DialogResult = new bool?(true);
+            base.DialogResult = true;
             e.Handled = true;
             base.Close();
         }
@@ -156,38 +154,38 @@ namespace Gestion4.Productos
                 {
                     return;
                 }
-                long num;
-                if (!long.TryParse(textBox.Text, out num))
+                long codigo;
+                if (!long.TryParse(textBox.Text, out codigo))
                 {
                     return;
                 }
-                Producto productoByCodigo = this.baseDatos.GetProductoByCodigo(num);
+                Producto productoByCodigo = this.baseDatos.GetProductoByCodigo(codigo);
                 if (productoByCodigo != null)
                 {
-                    Carteles.Error(string.Format("ERROR AÑADIENDO CODIGO ALTERNATIVO: EL CODIGO APUNTA A\n CODIGO: {0}\n NOMBRE: {1}", productoByCodigo.Codigo, productoByCodigo.Nombre), null);
+                    Carteles.Error(string.Format("ERROR AÑADIENDO CODIGO ALTERNATIVO: EL CODIGO APUNTA A\n CODIGO: {0}\n NOMBRE: {1}", productoByCodigo.Codigo, productoByCodigo.Nombre));
                     FocusManager.SetFocusedElement(FocusManager.GetFocusScope(textBox), null);
                     Keyboard.ClearFocus();
                     return;
                 }
                 foreach (CodigoProducto codigoProducto in this.visor.Elementos)
                 {
-                    if (codigoProducto.Codigo == num)
+                    if (codigoProducto.Codigo == codigo)
                     {
-                        Carteles.Error(string.Format("ERROR AÑADIENDO CODIGO ALTERNATIVO: CODIGO REPETIDO EN POSICION {0}", codigoProducto.indiceMostrable), null);
+                        Carteles.Error(string.Format("ERROR AÑADIENDO CODIGO ALTERNATIVO: CODIGO REPETIDO EN POSICION {0}", codigoProducto.indiceMostrable));
                         FocusManager.SetFocusedElement(FocusManager.GetFocusScope(textBox), null);
                         Keyboard.ClearFocus();
                         return;
                     }
                 }
-                CodigoProducto codigoProducto2 = new CodigoProducto();
-                codigoProducto2.Codigo = num;
-                codigoProducto2.Apunta = 0L;
-                this.accionesTabla.AgregarElemento(codigoProducto2);
+                CodigoProducto codigoAlternativo = new CodigoProducto();
+                codigoAlternativo.Codigo = codigo;
+                codigoAlternativo.Apunta = 0L;
+                this.accionesTabla.AgregarElemento(codigoAlternativo);
                 this.visor.Refrescar(true);
                 textBox.Text = string.Empty;
                 return;
             }
-            Carteles.Error("ERROR CAMBIANDO CANTIDAD ELEMENTOS TAB MAN: NO ES TEXTO LA ENTRADA", null);
+            Carteles.Error("ERROR CAMBIANDO CANTIDAD ELEMENTOS TAB MAN: NO ES TEXTO LA ENTRADA");
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

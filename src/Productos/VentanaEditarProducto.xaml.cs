@@ -1,10 +1,8 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using Gestion4.Tablas;
 using Gestion4.Herramientas;
@@ -32,7 +30,7 @@ namespace Gestion4.Productos
             }
             catch (Exception ex)
             {
-                Carteles.Error("EXCEPCION DEBUG: " + ex.Message, null);
+                Carteles.Error("EXCEPCION DEBUG: " + ex.Message);
             }
         }
 
@@ -47,27 +45,25 @@ namespace Gestion4.Productos
             this.visorCodigosAlternativos = new VisorTabla<CodigoProducto>(1000, this.tablaCodigosAlternativos);
             this.accionesTablaCodigosAlternativos = new AccionesTabla<CodigoProducto>(this.visorCodigosAlternativos);
             this.visorCodigosAlternativos.Renderizar(this.codigosQueApuntan);
-            this.ComandoEliminarAlternativo = new RelayCommand<int>(new Action<int>(this.accionEliminarAlternativo));
-            TextBox texto = this.TextBlockCodigo;
-            long? codigo = this.productoParaEditar.Codigo;
-            texto.Text = ((codigo != null) ? codigo.GetValueOrDefault().ToString() : null) ?? "";
+            this.ComandoEliminarAlternativo = new RelayCommand<int>(this.accionEliminarAlternativo);
+            this.TextBlockCodigo.Text = this.productoParaEditar.Codigo.ToString();
             this.TextBlockCreacion.Text = "Fecha creacion: " + this.productoParaEditar.FechaCreacion.ToString();
             this.TextBlockModificacion.Text = "Fecha modificacion: " + this.productoParaEditar.FechaModificacion.ToString();
             this.EntradaNombre.Text = this.productoParaEditar.Nombre;
             this.EntradaPrecio.Text = this.productoParaEditar.Precio.ToString();
             this.EntradaStock.Text = this.productoParaEditar.Stock.ToString();
-            this.CommandCerrarVentana = new RelayCommand(new Action(this.CerrarVentana), null);
-            this.CommandGuardarRapido = new RelayCommand(new Action(this.crearElementoAccion), null);
+            this.CommandCerrarVentana = new RelayCommand(this.CerrarVentana);
+            this.CommandGuardarRapido = new RelayCommand(this.crearElementoAccion);
         }
 
         private List<CodigoProducto> leerCodigosQueApuntan()
         {
             List<CodigoProducto> list = new List<CodigoProducto>();
-            foreach (long num in this.baseDatos.ListarCodigosApuntanProducto(this.productoParaEditar))
+            foreach (long codigo in this.baseDatos.ListarCodigosApuntanProducto(this.productoParaEditar))
             {
                 list.Add(new CodigoProducto
                 {
-                    Codigo = num,
+                    Codigo = codigo,
                     Apunta = 0L
                 });
             }
@@ -102,15 +98,15 @@ namespace Gestion4.Productos
                 e.Handled = true;
                 return;
             }
-            double num;
-            if (!double.TryParse(this.EntradaPrecio.Text, out num))
+            double precio;
+            if (!double.TryParse(this.EntradaPrecio.Text, out precio))
             {
                 Carteles.Error("PRECIO INGRESADO INCORRECTO!");
                 e.Handled = true;
                 return;
             }
-            double num2;
-            if (!double.TryParse(this.EntradaStock.Text, out num2))
+            double stock;
+            if (!double.TryParse(this.EntradaStock.Text, out stock))
             {
                 Carteles.Error("STOCK INGRESADO INCORRECTO!");
                 e.Handled = true;
@@ -118,7 +114,7 @@ namespace Gestion4.Productos
             }
             if (this.codigosQueApuntan.Count > 0 && !this.baseDatos.DesapuntarTodosCodigoProducto(this.productoParaEditar))
             {
-                Carteles.Error("ERROR EDITANDO PRODUCTO: NO SE PUDO DESANPUNTAR TODOS LOS CODIGOS", null);
+                Carteles.Error("ERROR EDITANDO PRODUCTO: NO SE PUDO DESANPUNTAR TODOS LOS CODIGOS");
                 e.Handled = true;
                 return;
             }
@@ -126,33 +122,33 @@ namespace Gestion4.Productos
             {
                 if (codigoProducto.Codigo == this.productoParaEditar.Codigo)
                 {
-                    Carteles.Error("ERROR APUNTANDO CODIGO: NO SE PUEDE APUNTAR MISMO CODIGO!", null);
+                    Carteles.Error("ERROR APUNTANDO CODIGO: NO SE PUEDE APUNTAR MISMO CODIGO!");
                     e.Handled = true;
                     return;
                 }
             }
             this.productoParaEditar.Nombre = this.EntradaNombre.Text;
-            this.productoParaEditar.Precio = num;
-            this.productoParaEditar.Stock = num2;
+            this.productoParaEditar.Precio = precio;
+            this.productoParaEditar.Stock = stock;
             this.productoParaEditar.FechaModificacion = DateTime.Now;
             if (!this.baseDatos.UpdateProducto(this.productoParaEditar))
             {
-                Carteles.Error("ERROR EDITADO CODIGO: NO SE PUDO ACTUALIZAR PRODUCTO!", null);
+                Carteles.Error("ERROR EDITADO CODIGO: NO SE PUDO ACTUALIZAR PRODUCTO!");
                 e.Handled = true;
                 return;
             }
-            foreach (CodigoProducto codigoProducto2 in this.visorCodigosAlternativos.Elementos)
+            foreach (CodigoProducto codigoAlternativo in this.visorCodigosAlternativos.Elementos)
             {
-                if (!this.baseDatos.ApuntarCodigoProducto(codigoProducto2.Codigo, this.productoParaEditar))
+                if (!this.baseDatos.ApuntarCodigoProducto(codigoAlternativo.Codigo, this.productoParaEditar))
                 {
-                    Carteles.Error(string.Format("ERROR APUNTANDO EL CODIGO {0}", codigoProducto2.Codigo), null);
+                    Carteles.Error(string.Format("ERROR APUNTANDO EL CODIGO {0}", codigoAlternativo.Codigo));
                     e.Handled = true;
                     return;
                 }
             }
             Carteles.Exito("PRODUCTO EDITADO CORRECTAMENTE!");
             this.Exito = true;
-            base.DialogResult = new bool?(true);
+            base.DialogResult = true;
             e.Handled = true;
             base.Close();
         }
@@ -166,38 +162,38 @@ namespace Gestion4.Productos
                 {
                     return;
                 }
-                long num;
-                if (!long.TryParse(textBox.Text, out num))
+                long codigo;
+                if (!long.TryParse(textBox.Text, out codigo))
                 {
                     return;
                 }
-                Producto productoByCodigo = this.baseDatos.GetProductoByCodigo(num);
+                Producto productoByCodigo = this.baseDatos.GetProductoByCodigo(codigo);
                 if (productoByCodigo != null)
                 {
-                    Carteles.Error(string.Format("ERROR AÑADIENDO CODIGO ALTERNATIVO: EL CODIGO APUNTA A\n CODIGO: {0}\n NOMBRE: {1}", productoByCodigo.Codigo, productoByCodigo.Nombre), null);
+                    Carteles.Error(string.Format("ERROR AÑADIENDO CODIGO ALTERNATIVO: EL CODIGO APUNTA A\n CODIGO: {0}\n NOMBRE: {1}", productoByCodigo.Codigo, productoByCodigo.Nombre));
                     FocusManager.SetFocusedElement(FocusManager.GetFocusScope(textBox), null);
                     Keyboard.ClearFocus();
                     return;
                 }
                 foreach (CodigoProducto codigoProducto in this.visorCodigosAlternativos.Elementos)
                 {
-                    if (codigoProducto.Codigo == num)
+                    if (codigoProducto.Codigo == codigo)
                     {
-                        Carteles.Error(string.Format("ERROR AÑADIENDO CODIGO ALTERNATIVO: CODIGO REPETIDO EN POSICION {0}", codigoProducto.indiceMostrable), null);
+                        Carteles.Error(string.Format("ERROR AÑADIENDO CODIGO ALTERNATIVO: CODIGO REPETIDO EN POSICION {0}", codigoProducto.indiceMostrable));
                         FocusManager.SetFocusedElement(FocusManager.GetFocusScope(textBox), null);
                         Keyboard.ClearFocus();
                         return;
                     }
                 }
-                CodigoProducto codigoProducto2 = new CodigoProducto();
-                codigoProducto2.Codigo = num;
-                codigoProducto2.Apunta = 0L;
-                this.accionesTablaCodigosAlternativos.AgregarElemento(codigoProducto2);
+                CodigoProducto codigoAlternativo = new CodigoProducto();
+                codigoAlternativo.Codigo = codigo;
+                codigoAlternativo.Apunta = 0L;
+                this.accionesTablaCodigosAlternativos.AgregarElemento(codigoAlternativo);
                 this.visorCodigosAlternativos.Refrescar(true);
                 textBox.Text = string.Empty;
                 return;
             }
-            Carteles.Error("ERROR CAMBIANDO CANTIDAD ELEMENTOS TAB MAN: NO ES TEXTO LA ENTRADA", null);
+            Carteles.Error("ERROR CAMBIANDO CANTIDAD ELEMENTOS TAB MAN: NO ES TEXTO LA ENTRADA");
         }
 
         private VisorTabla<CodigoProducto> visorCodigosAlternativos;

@@ -1,10 +1,8 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using Gestion4.Herramientas;
 using Gestion4.Tablas;
 using System.Windows.Controls;
@@ -41,8 +39,8 @@ namespace Gestion4.Productos
             this.baseDatos = new ProductosDB("BaseDatos.db");
             this.productosParaEditar = _productosParaEditar;
             this.Titulo.Text = string.Format("Editar {0} productos", this.productosParaEditar.Count);
-            this.CommandCerrarVentana = new RelayCommand(new Action(this.CerrarVentana), null);
-            this.CommandGuardarRapido = new RelayCommand(new Action(this.crearElementoAccion), null);
+            this.CommandCerrarVentana = new RelayCommand(this.CerrarVentana);
+            this.CommandGuardarRapido = new RelayCommand(this.crearElementoAccion);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
@@ -51,8 +49,8 @@ namespace Gestion4.Productos
             {
                 return;
             }
-            double num;
-            if (!double.TryParse(this.EntradaPrecio.Text, out num))
+            double precio;
+            if (!double.TryParse(this.EntradaPrecio.Text, out precio))
             {
                 Carteles.Error("PRECIO INGRESADO INCORRECTO!");
                 e.Handled = true;
@@ -60,18 +58,18 @@ namespace Gestion4.Productos
             }
             foreach (Producto producto in this.productosParaEditar)
             {
-                producto.Precio = num;
+                producto.Precio = precio;
                 producto.FechaModificacion = DateTime.Now;
                 if (!this.baseDatos.UpdateProducto(producto))
                 {
-                    Carteles.Error(string.Format("ERROR EDITANDO VARIOS PRODUCTOS: NO SE PUDO MODIFICAR EL SIGUIENTE PRODUCTO\n\nCODIGO: {0}\n\nNOMBRE: {1}", producto.Codigo, producto.Nombre), null);
+                    Carteles.Error(string.Format("ERROR EDITANDO VARIOS PRODUCTOS: NO SE PUDO MODIFICAR EL SIGUIENTE PRODUCTO\n\nCODIGO: {0}\n\nNOMBRE: {1}", producto.Codigo, producto.Nombre));
                     e.Handled = true;
                     return;
                 }
             }
             Carteles.Exito("PRODUCTOS EDITADOS CORRECTAMENTE!");
             this.Exito = true;
-            base.DialogResult = new bool?(true);
+            base.DialogResult = true;
             e.Handled = true;
             base.Close();
         }

@@ -1,4 +1,3 @@
-using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -39,14 +38,14 @@ namespace Gestion4.Productos
                 return;
             }
             this.Result = true;
-            base.DialogResult = new bool?(true);
+            base.DialogResult = true;
             base.Close();
         }
 
         private void NoButton_Click(object sender, RoutedEventArgs e)
         {
             this.Result = false;
-            base.DialogResult = new bool?(false);
+            base.DialogResult = false;
             base.Close();
         }
 
