@@ -64,12 +64,11 @@ namespace Gestion4.Caja
                 
                 foreach (T item in elementos)
                 {
-                    ProductoCarro prodCarroAux = (ProductoCarro)item;
-                    if(prodCarroAux.Codigo==productoParaAgregar.Codigo)
+                    if(item.Codigo==productoParaAgregar.Codigo)
                     {
                         
-                        prodCarroAux.Cantidad+=1;
-                        resultado = prodCarroAux.indiceTabla;
+                        item.Cantidad+=1;
+                        resultado = item.indiceTabla;
                         return true;
                     }
                     

@@ -53,11 +53,11 @@ namespace Gestion4.Caja
         {
             TextoBuscador.Focus();
             
-            var splashScreen = Window.GetWindow(this);
+            var ventana = Window.GetWindow(this);
 
             foreach (var binding in this.InputBindings)
             {
-                splashScreen.InputBindings.Add((InputBinding)binding);
+                ventana.InputBindings.Add((InputBinding)binding);
             }
         }
 
@@ -379,8 +379,7 @@ namespace Gestion4.Caja
             }
 
             
-                int resultado;
-                resultado = -1;
+                int resultado = -1;
                 if(!accionesTabla.AgregarProductoNoListadoCarro(v.ProductoCreado,ref resultado))
                 {
                     Carteles.Error("ERROR: NO SE PUDO AGREGAR DE LISTA"); 

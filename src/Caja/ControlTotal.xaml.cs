@@ -133,9 +133,9 @@ namespace Gestion4.Caja
         Carro GetUltimoCarro()
         {      
             Window window = Window.GetWindow(this);
-            if (window is VentanaCaja macroManager)
+            if (window is VentanaCaja ventanaCaja)
             {
-                return macroManager.ultimoCarro;
+                return ventanaCaja.ultimoCarro;
             }
             else
             {
@@ -242,7 +242,7 @@ namespace Gestion4.Caja
                 return false;
             }
 
-            if (!SetNumeroTicketVentana((long)result))
+            if (!SetNumeroTicketVentana(result))
             {
                 Carteles.Error("ERROR AL SETEAR NUMERO TICKET VENTA");
                 return false;
@@ -342,10 +342,10 @@ namespace Gestion4.Caja
         private void SeguirEscaneando_Click(object sender, RoutedEventArgs e)
         {
             Window window = Window.GetWindow(this);
-            if (window is VentanaCaja macroManager)
+            if (window is VentanaCaja ventanaCaja)
             {
                 // Cambiar el contenido de ContentControl
-                macroManager.ContentControl.Content = new ControlCarrito(visor.Elementos);
+                ventanaCaja.ContentControl.Content = new ControlCarrito(visor.Elementos);
 
             }
         }

@@ -7,7 +7,7 @@ namespace Gestion4.Productos
     {
         public IElementoTabla Clone()
         {
-            return (IElementoTabla)(new CodigoProducto { indiceTabla = indiceTabla, Codigo = Codigo, Apunta = Apunta });
+            return new CodigoProducto { indiceTabla = indiceTabla, Codigo = Codigo, Apunta = Apunta };
         }
         public int Id { get; set; }
         public int indiceTabla { get; set; } = 0;

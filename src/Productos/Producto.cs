@@ -8,7 +8,7 @@ namespace Gestion4.Productos
     {
         public IElementoTabla Clone()
         {
-            return (IElementoTabla)(new Producto { Id=Id, indiceTabla = indiceTabla, seleccionado = seleccionado, Codigo = Codigo, Nombre = Nombre ?? "", Precio = Precio, Stock = Stock, FechaCreacion = FechaCreacion, FechaModificacion = FechaModificacion });
+            return new Producto { Id=Id, indiceTabla = indiceTabla, seleccionado = seleccionado, Codigo = Codigo, Nombre = Nombre ?? "", Precio = Precio, Stock = Stock, FechaCreacion = FechaCreacion, FechaModificacion = FechaModificacion };
         }
         public int Id { get; set; }
         public int indiceTabla { get; set; }

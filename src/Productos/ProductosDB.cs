@@ -99,15 +99,15 @@ namespace Gestion4.Productos
                     try
                     {
                         //              COMPROBAR ANTES SI EL CODIGO YA EXITE
-                        using (var cmdCODEpro = new SQLiteCommand(
+                        using (var cmdCodigoRegistrado = new SQLiteCommand(
                             @"SELECT Codigo, Nombre FROM Productos WHERE Codigo = @Codigo
                         UNION
                         SELECT NULL AS Codigo, NULL AS Nombre FROM Codigos WHERE Codigo = @Codigo OR Apunta = @Codigo
                         ", connection))
                         {
-                            cmdCODEpro.Parameters.AddWithValue("@Codigo", producto.Codigo);
+                            cmdCodigoRegistrado.Parameters.AddWithValue("@Codigo", producto.Codigo);
 
-                            using (var reader = cmdCODEpro.ExecuteReader())
+                            using (var reader = cmdCodigoRegistrado.ExecuteReader())
                             {
                                 if (reader.Read())
                                 {
@@ -179,15 +179,15 @@ namespace Gestion4.Productos
                         foreach (Producto producto in productos)
                         {
                             //              COMPROBAR ANTES SI EL CODIGO YA EXITE
-                            using (var cmdCODEpro = new SQLiteCommand(
+                            using (var cmdCodigoRegistrado = new SQLiteCommand(
                                 @"SELECT Codigo, Nombre FROM Productos WHERE Codigo = @Codigo
                         UNION
                         SELECT NULL AS Codigo, NULL AS Nombre FROM Codigos WHERE Codigo = @Codigo OR Apunta = @Codigo
                         ", connection))
                             {
-                                cmdCODEpro.Parameters.AddWithValue("@Codigo", producto.Codigo);
+                                cmdCodigoRegistrado.Parameters.AddWithValue("@Codigo", producto.Codigo);
 
-                                using (var reader = cmdCODEpro.ExecuteReader())
+                                using (var reader = cmdCodigoRegistrado.ExecuteReader())
                                 {
                                     if (reader.Read())
                                     {
@@ -327,7 +327,7 @@ namespace Gestion4.Productos
                 connection.Open();
 
                 //BUSCAR EN CODIGOS
-                long CODE;
+                long codigoApuntado;
 
                 using (var cmdGetR = new SQLiteCommand("SELECT * FROM Codigos WHERE Codigo = @Codigo", connection))
                 {
@@ -337,7 +337,7 @@ namespace Gestion4.Productos
                     {
                         if (reader.Read())
                         {
-                            CODE = Convert.ToInt64(reader["Apunta"]);
+                            codigoApuntado = Convert.ToInt64(reader["Apunta"]);
                         }
                         else
                         {
@@ -350,7 +350,7 @@ namespace Gestion4.Productos
 
                 using (var cmdGetR = new SQLiteCommand("SELECT * FROM Productos WHERE Codigo = @Codigo", connection))
                 {
-                    cmdGetR.Parameters.AddWithValue("@Codigo", CODE);
+                    cmdGetR.Parameters.AddWithValue("@Codigo", codigoApuntado);
 
                     using (var reader = cmdGetR.ExecuteReader())
                     {
@@ -375,7 +375,7 @@ namespace Gestion4.Productos
 
                 foreach (long codigo in codigos)
                 {
-                    long CODE;
+                    long codigoApuntado;
 
                     using (var cmdGetR = new SQLiteCommand("SELECT * FROM Codigos WHERE Codigo = @Codigo", connection))
                     {
@@ -385,7 +385,7 @@ namespace Gestion4.Productos
                         {
                             if (reader.Read())
                             {
-                                CODE = Convert.ToInt64(reader["Apunta"]);
+                                codigoApuntado = Convert.ToInt64(reader["Apunta"]);
                             }
                             else
                             {
@@ -397,7 +397,7 @@ namespace Gestion4.Productos
 
                     using (var cmdGetR = new SQLiteCommand("SELECT * FROM Productos WHERE Codigo = @Codigo", connection))
                     {
-                        cmdGetR.Parameters.AddWithValue("@Codigo", CODE);
+                        cmdGetR.Parameters.AddWithValue("@Codigo", codigoApuntado);
 
                         using (var reader = cmdGetR.ExecuteReader())
                         {

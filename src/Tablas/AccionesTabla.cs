@@ -120,14 +120,14 @@ namespace Gestion4.Tablas
                 return false;
             }
 
-            List<int> indicesArmaIterado = new List<int>(indice);
-            indicesArmaIterado.Sort((a, b) => b.CompareTo(a));   // descendente, para eliminar elementos de mayor a menor
+            List<int> indicesDescendentes = new List<int>(indice);
+            indicesDescendentes.Sort((a, b) => b.CompareTo(a));   // descendente, para eliminar elementos de mayor a menor
             List<int> indicesMapNuevosIndicesTabla = new List<int>(indice);
             indicesMapNuevosIndicesTabla.Sort((a, b) => a.CompareTo(b));   // ascendente
             // indicesMapNuevosIndicesTabla[0] es el primer indice a modificar
             
             // ELIMINAR ELEMENTOS
-            foreach (int indiceActual in indicesArmaIterado)
+            foreach (int indiceActual in indicesDescendentes)
             {
                 elementos.RemoveAt(indiceActual);
             }

@@ -52,15 +52,15 @@ namespace Gestion4.Afip.wsaa
             long.TryParse(Regex.Match(doc.SelectSingleNode("/loginTicketResponse/header/destination")?.InnerText ?? "", @"CUIT (\d+)").Groups[1].Value, out credenciales.cuit);
 
 
-            DateTime expirationTimeString = DateTime.Parse(expirationTimeNode.InnerText);
+            DateTime expirationTime = DateTime.Parse(expirationTimeNode.InnerText);
             DateTime horaActual = DateTime.Now;
-            TimeSpan diferenciaMacabra = expirationTimeString - horaActual;
+            TimeSpan tiempoRestante = expirationTime - horaActual;
 
-            if (diferenciaMacabra.TotalSeconds <= 0)
+            if (tiempoRestante.TotalSeconds <= 0)
             {
                 credenciales.EstaVigente = false;
             }
-            else if (diferenciaMacabra.TotalMinutes < 5)
+            else if (tiempoRestante.TotalMinutes < 5)
             {
                 Carteles.Advertencia("El ticket de acceso afip esta por expirar. No se preocupe, el programa generara otro cuando sea necesario");
             }

@@ -27,8 +27,8 @@ namespace Gestion4.StockProductos.SQLite
                     {
                         if (producto.Codigo != 0)
                         {
-                            command.CommandText = $"UPDATE Productos \r\n" +
-                                                  $"                                            SET Stock = Stock + @Cantidad WHERE Codigo = @CodigoProducto";
+                            command.CommandText = @"UPDATE Productos 
+                                            SET Stock = Stock + @Cantidad WHERE Codigo = @CodigoProducto";
                             command.Parameters.Clear();
                             command.Parameters.AddWithValue("@Cantidad", producto.Cantidad);
                             command.Parameters.AddWithValue("@CodigoProducto", producto.Codigo);
