@@ -42,6 +42,10 @@ namespace Gestion4.Tests
             Assert.Null(baseDatos.GetProductoByCodigo(555));
             Assert.Empty(baseDatos.ListarCodigosApuntanProducto(yerba));
             Assert.NotNull(baseDatos.GetProductoByCodigo(7790001));
+
+            // Sin codigos alternativos no hay nada que desapuntar, y eso no es un error.
+            Assert.True(baseDatos.DesapuntarTodosCodigoProducto(yerba));
+            Assert.NotNull(baseDatos.GetProductoByCodigo(7790001));
         }
 
         [Fact]

@@ -255,7 +255,10 @@ namespace Gestion4.Caja
                 
                     
                 int resultado = -1;
-                accionesTabla.AgregarProductoCarro(codigo, ref resultado);
+                if (accionesTabla.AgregarProductoCarro(codigo, ref resultado) != true)
+                {
+                    Carteles.Error("ERROR: NO SE PUDO AGREGAR PRODUCTO AL CARRO");
+                }
 
                 if (resultado != -1)
                 {

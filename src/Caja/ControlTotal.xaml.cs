@@ -64,11 +64,11 @@ namespace Gestion4.Caja
                 if (numeroTicket == null)
                 {
 
-                    GuardarVenta(visor.Elementos);
+                    if (!GuardarVenta(visor.Elementos)) return;
                 }
                 else
                 {
-                    ModificarVenta(visor.Elementos, (long)numeroTicket);
+                    if (!ModificarVenta(visor.Elementos, (long)numeroTicket)) return;
 
                 }
                 NumeroTicketTextBlock.Text = $"Numero ticket: {GetNumeroTicketVentana().GetValueOrDefault()}";

@@ -71,6 +71,11 @@ namespace Gestion4.Caja
            
             // Permite abrir una nueva caja y cerrar la actual
             this.Close();
+            if (IsVisible)   // se cancelo el cierre: la caja nueva no se muestra
+            {
+                pdvf.Close();
+                return;
+            }
 
             pdvf.Show();
         }
@@ -80,7 +85,7 @@ namespace Gestion4.Caja
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (MessageBox.Show("¿Está seguro de que desea cerrar la ventana?", "Advertencia", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
+            if (IsVisible && MessageBox.Show("¿Está seguro de que desea cerrar la ventana?", "Advertencia", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
                 e.Cancel = true;
         }
     }

@@ -288,8 +288,8 @@ namespace Gestion4
 								for (int i = 0; i < reader.FieldCount; i++)
 								{
 									string? valor = reader[i]?.ToString() ?? "";
-									// Si el texto contiene coma o comillas, lo encierra entre comillas y duplica las internas
-									if (valor.Contains(",") || valor.Contains("\""))
+									// Si el texto contiene coma, comillas o saltos de linea, lo encierra entre comillas y duplica las internas
+									if (valor.Contains(",") || valor.Contains("\"") || valor.Contains("\n") || valor.Contains("\r"))
 										valor = "\"" + valor.Replace("\"", "\"\"") + "\"";
 									writer.Write(valor);
 									if (i < reader.FieldCount - 1) writer.Write(",");

@@ -551,12 +551,7 @@ namespace Gestion4.Productos
                         {
                             cmdInsert.Parameters.AddWithValue("@Codigo", producto.Codigo);
 
-                            if (cmdInsert.ExecuteNonQuery() == 0)
-                            {
-                                transaction.Rollback();
-                                Carteles.Error("ERROR DESPUNTANDO TODOS PRODUCTO SQL: NO SE PUDO ELIMINAR EN DB");
-                                return false;
-                            }
+                            cmdInsert.ExecuteNonQuery();
                         }
 
                         transaction.Commit();

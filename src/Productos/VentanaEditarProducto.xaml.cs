@@ -112,12 +112,6 @@ namespace Gestion4.Productos
                 e.Handled = true;
                 return;
             }
-            if (this.codigosQueApuntan.Count > 0 && !this.baseDatos.DesapuntarTodosCodigoProducto(this.productoParaEditar))
-            {
-                Carteles.Error("ERROR EDITANDO PRODUCTO: NO SE PUDO DESANPUNTAR TODOS LOS CODIGOS");
-                e.Handled = true;
-                return;
-            }
             foreach (CodigoProducto codigoProducto in this.visorCodigosAlternativos.Elementos)
             {
                 if (codigoProducto.Codigo == this.productoParaEditar.Codigo)
@@ -134,6 +128,12 @@ namespace Gestion4.Productos
             if (!this.baseDatos.UpdateProducto(this.productoParaEditar))
             {
                 Carteles.Error("ERROR EDITADO CODIGO: NO SE PUDO ACTUALIZAR PRODUCTO!");
+                e.Handled = true;
+                return;
+            }
+            if (this.codigosQueApuntan.Count > 0 && !this.baseDatos.DesapuntarTodosCodigoProducto(this.productoParaEditar))
+            {
+                Carteles.Error("ERROR EDITANDO PRODUCTO: NO SE PUDO DESANPUNTAR TODOS LOS CODIGOS");
                 e.Handled = true;
                 return;
             }

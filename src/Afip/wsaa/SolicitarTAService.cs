@@ -20,7 +20,7 @@ namespace Gestion4.Afip.wsaa
             }
             WsaaService wsaa = new();
             XmlDocument TRA = wsaa.CreateTRA();
-            X509Certificate2 pfx = wsaa.CreatePkcs12FromCertAndKey();
+            using X509Certificate2 pfx = wsaa.CreatePkcs12FromCertAndKey();
             string trasigned = wsaa.SignTRA(pfx, TRA);
             wsaa.LlamarWSEE(trasigned);
             MessageBox.Show("Acceso pedido y guardado en Credenciales/TA.xml");

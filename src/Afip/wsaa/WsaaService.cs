@@ -53,14 +53,14 @@ namespace Gestion4.Afip.wsaa
 
         public X509Certificate2 CreatePkcs12FromCertAndKey()
         {
-            X509Certificate2 cert = new(rutaCert);
+            using X509Certificate2 cert = new(rutaCert);
             string pemPrivateKey = File.ReadAllText(rutaKey);
 
-            RSA rsaKey = RSA.Create();
+            using RSA rsaKey = RSA.Create();
             rsaKey.ImportFromPem(pemPrivateKey);
-            cert = cert.CopyWithPrivateKey(rsaKey);
+            using X509Certificate2 certConClave = cert.CopyWithPrivateKey(rsaKey);
 
-            return new X509Certificate2(cert.Export(X509ContentType.Pfx));//regenero el certificado para tenerlo limpio
+            return new X509Certificate2(certConClave.Export(X509ContentType.Pfx));//regenero el certificado para tenerlo limpio
         }
 
         public string SignTRA(X509Certificate2 certificadoPKCS12, XmlDocument TRA)

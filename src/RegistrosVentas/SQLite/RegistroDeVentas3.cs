@@ -373,7 +373,7 @@ namespace Gestion4.RegistrosVentas
                                 return -1;
                             }
                             transaction.Commit();
-                            return 1;
+                            return 2;   // el ultimo ticket guardado es 1
                         }
                     }
                     catch (Exception ex)
